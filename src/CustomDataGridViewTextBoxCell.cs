@@ -61,6 +61,7 @@ namespace DSSaveEditor
 			// Nothing to copy back when this cell never built an inner box.
 			if (textBox == null) return;
 			System.Windows.Forms.DataGridView dataGridView = this.DataGridView;
+			Control editingControl = dataGridView.EditingControl;
 
 			// The inner box text goes to the editing control before the base detach and to the
 			// current cell after it, so both end with the typed value.
@@ -69,7 +70,7 @@ namespace DSSaveEditor
 			base.DetachEditingControl();
 			this.DataGridView.CurrentCell.Value = textBox.Text;
 
-			((TextBox)dataGridView.EditingControl).Controls.Clear();
+			((TextBox)editingControl).Controls.Clear();
 		}
 
 		public override void InitializeEditingControl(int rowIndex, object
@@ -203,7 +204,7 @@ namespace DSSaveEditor
 				// Parent.Parent is the editing control that hosts the container, so this colours
 				// the inner box's border.
 				textBox.Parent.Parent.BackColor = Color.Red;
-				this.DataGridView.EditingPanel.BackColor = Color.FromArgb(255, 127, 127);
+				this.DataGridView.EditingControl.Parent.BackColor = Color.FromArgb(255, 127, 127);
 			}
 
 			CheatItem item = (CheatItem)this.DataGridView.CurrentCell.Tag;

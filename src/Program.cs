@@ -208,7 +208,7 @@ namespace DSSaveEditor
 
             // mainForm is assigned before Run, so OnAppStartupNextInstance never sees it unset.
             // Run blocks until the application exits.
-            mainForm = new MainForm();
+            mainForm = new SaveBank();
             SingleApplication.Run(mainForm);
         }
 

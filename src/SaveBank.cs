@@ -17,7 +17,7 @@ namespace DSSaveEditor
     {
         private const string VERSION_CHECK_URL = @"http://download.norberen.example/3dssb/version.txt";
         private const string GAMELIST_VERSION_CHECK_URL = @"http://www.norberen.example/savebank/update/version.txt";
-        private DSCommunicator m_device;
+        private DSCommunicator.DSCommunicator m_device;
         private GameItem m_currentGame;
         private GameItem m_expandedGame;
         private delegate void ShowGameDelegate();

@@ -1,0 +1,55 @@
+/*
+ * Starts the built program under Mono, as a user does, in an empty folder under the test's X
+ * display: the first start writes the zip library there and opens its window, and a second start
+ * hands over to it and ends at once, leaving the written file alone.
+ */
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Xunit;
+
+namespace DSSaveEditor.Tests
+{
+    public class ProgramStartTests
+    {
+        private static Process Start(string folder)
+        {
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DSSaveEditor.exe");
+            return Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { WorkingDirectory = folder, UseShellExecute = false });
+        }
+
+        [Fact]
+        public void FirstStartWritesZipLibraryAndSecondStartEndsAtOnce()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            string written = Path.Combine(folder, "Ionic.Zip.dll");
+            byte[] zipLibrary = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DotNetZip.dll"));
+            Directory.CreateDirectory(folder);
+            Process first = Start(folder);
+            try
+            {
+                for (int i = 0; i < 300 && !(File.Exists(written) && new FileInfo(written).Length == zipLibrary.Length); i++)
+                    Thread.Sleep(100);
+                Assert.Equal(zipLibrary, File.ReadAllBytes(written));
+
+                // Time for the first instance to open its window and take the single-instance
+                // place before the second start asks for it.
+                Thread.Sleep(5000);
+                File.WriteAllText(written, "kept");
+                using (Process second = Start(folder))
+                {
+                    Assert.True(second.WaitForExit(30000), "the second start did not end");
+                }
+                Assert.False(first.HasExited);
+                Assert.Equal("kept", File.ReadAllText(written));
+            }
+            finally
+            {
+                first.Kill();
+                first.Dispose();
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
