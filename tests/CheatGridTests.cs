@@ -1,6 +1,7 @@
 /*
  * Tests of the cheat-value cell and the progress bar, hosted in the example's form under the test's
- * X display. A timer answers the message box or the picker that the cell opens, as a user would.
+ * X display. Clicks and keys are real X input from xdotool, and a timer answers the message box or
+ * the picker that the cell opens, as a user would.
  */
 using System;
 using System.Diagnostics;
