@@ -37,8 +37,8 @@ namespace DSSaveEditor
 		public virtual new void Dispose()
 		{
 			base.Dispose();
-			// The brush is released here rather than in Dispose(bool), so it is freed only when
-			// this method is called through this type.
+			// Dispose(bool) releases the brush too, for disposal through the base type; a second
+			// release does nothing.
 			this.lightRed.Dispose();
 		}
 		#endregion
@@ -58,6 +58,9 @@ namespace DSSaveEditor
 
 		public override void DetachEditingControl()
 		{
+			// InitializeEditingControl adds this handler for each edit, so it is removed as the edit
+			// ends.
+			this.DataGridView.EditingControlShowing -= DataGridView_EditingControlShowing;
 			// Nothing to copy back when this cell never built an inner box.
 			if (textBox == null) return;
 			System.Windows.Forms.DataGridView dataGridView = this.DataGridView;
@@ -78,7 +81,8 @@ namespace DSSaveEditor
 		{
 			base.InitializeEditingControl(rowIndex, initialFormattedValue, dataGridViewCellStyle);
 
-			// The handler repaints the editing control each time the grid shows it.
+			// The handler repaints the editing control when the grid shows it; DetachEditingControl
+			// removes it again.
 			this.DataGridView.EditingControlShowing += DataGridView_EditingControlShowing;
 
 			this.DataGridView.EditingControl.Height = 28;
@@ -229,6 +233,7 @@ namespace DSSaveEditor
 					this.DataGridView.Rows[this.DataGridView.CurrentCell.RowIndex].Cells[0].Value = true;
 				}
 				this.DataGridView.Rows[this.DataGridView.CurrentCell.RowIndex].Selected = true;
+				selChtnm.Dispose();
 
 				// The Shift+Tab is sent whether or not the dialog was cancelled.
 				SendKeys.Send("+{TAB}");//to avoid the cell to get focus again
@@ -245,7 +250,8 @@ namespace DSSaveEditor
 			e.Graphics.DrawRectangle(Pens.Gray, ((TextBox)sender).Bounds);
 		}
 		/// <summary>
-		/// Releases the designer container created in InitializeComponent before the base disposal.
+		/// Releases the designer container created in InitializeComponent and the brush before the
+		/// base disposal.
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
@@ -253,6 +259,7 @@ namespace DSSaveEditor
 			{
 				if (components != null)
 					components.Dispose();
+				this.lightRed.Dispose();
 			}
 			base.Dispose(disposing);
 		}

@@ -22,6 +22,8 @@ namespace DSSaveEditor {
 			border2 = new Pen(Color.FromArgb(132, 198, 238), BORDER_WIDTH - 2);
 			brFill = new SolidBrush(Color.FromArgb(255, 0, 0));
 			arcPen = new Pen(Color.FromArgb(132, 198, 238), BORDER_WIDTH - 2);
+			// Without UserPaint the native bar paints itself and OnPaint is never called.
+			SetStyle(ControlStyles.UserPaint, true);
 
 			Disposed += CustomProgressBar_Disposed;
 		}
@@ -38,11 +40,14 @@ namespace DSSaveEditor {
 
 		protected override void OnPaint(PaintEventArgs e) {
 			// background
-			e.Graphics.DrawImageUnscaled(Properties.Resources.sbprogress_bg, 0, 0);
+			// Each resource access gives a new bitmap, so each is disposed after drawing.
+			using (Bitmap bg = Properties.Resources.sbprogress_bg)
+				e.Graphics.DrawImageUnscaled(bg, 0, 0);
 			// Treats Value as a percentage of Width: Value 40 on a 200-pixel bar clips the body to
 			// 80 pixels.
-			e.Graphics.DrawImageUnscaledAndClipped(Properties.Resources.sbprogress_body,
-				new Rectangle(0, 0, (int)((this.Value / 100.0) * this.Width), this.Height));
+			using (Bitmap body = Properties.Resources.sbprogress_body)
+				e.Graphics.DrawImageUnscaledAndClipped(body,
+					new Rectangle(0, 0, (int)((this.Value / 100.0) * this.Width), this.Height));
 		}
 	}
 

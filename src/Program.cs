@@ -88,12 +88,13 @@ namespace DSSaveEditor
         [STAThread]
         static void Main()
         {
-            // The relative path is resolved against the current working directory, not the
-            // executable's folder. An existing file is never overwritten, so a replaced copy on
-            // disk stays in use.
-            if (!System.IO.File.Exists("Ionic.Zip.dll"))
+            // The library goes into the executable's folder, where the assembly loader looks for
+            // it, whatever the current working directory. An existing file is never overwritten,
+            // so a replaced copy on disk stays in use.
+            string zipLibrary = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Ionic.Zip.dll");
+            if (!System.IO.File.Exists(zipLibrary))
             {
-                System.IO.File.WriteAllBytes("Ionic.Zip.dll", ResourceContainer.Resources.Ionic_Zip);
+                System.IO.File.WriteAllBytes(zipLibrary, ResourceContainer.Resources.Ionic_Zip);
             }
 
             // Handlers must be attached before Run, because the framework raises these events from

@@ -166,6 +166,8 @@ namespace DSSaveEditor.Tests
         public void ProgressBarDrawsTheBodyUpToValuePercentOfItsWidth()
         {
             CustomProgressBar bar = m_form.Controls.OfType<CustomProgressBar>().Single();
+            // Windows calls a progress bar's OnPaint only with UserPaint set; Mono calls it anyway.
+            Assert.True((bool)typeof(Control).GetMethod("GetStyle", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bar, new object[] { ControlStyles.UserPaint }));
             m_form.ClientSize = new Size(300, m_form.ClientSize.Height);
             Application.DoEvents();
             using (Bitmap drawn = new Bitmap(bar.Width, bar.Height))
