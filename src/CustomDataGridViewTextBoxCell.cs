@@ -32,8 +32,6 @@ namespace DSSaveEditor
 			InitializeComponent();
 		}
 
-		// Methods
-
 		public virtual new void Dispose()
 		{
 			base.Dispose();
@@ -53,7 +51,6 @@ namespace DSSaveEditor
 			(graphics, clipBounds, cellBounds, rowIndex, cellState,
 			value, formattedValue, errorText, cellStyle,
 			advancedBorderStyle, paintParts);
-			Control editingControl = this.DataGridView.EditingControl;
 		}
 
 		public override void DetachEditingControl()
@@ -63,17 +60,16 @@ namespace DSSaveEditor
 			this.DataGridView.EditingControlShowing -= DataGridView_EditingControlShowing;
 			// Nothing to copy back when this cell never built an inner box.
 			if (textBox == null) return;
-			System.Windows.Forms.DataGridView dataGridView = this.DataGridView;
-			Control editingControl = dataGridView.EditingControl;
+			Control editingControl = this.DataGridView.EditingControl;
 
 			// The inner box text goes to the editing control before the base detach and to the
 			// current cell after it, so both end with the typed value.
-			dataGridView.EditingControl.Text = textBox.Text;
+			editingControl.Text = textBox.Text;
 
 			base.DetachEditingControl();
 			this.DataGridView.CurrentCell.Value = textBox.Text;
 
-			((TextBox)editingControl).Controls.Clear();
+			editingControl.Controls.Clear();
 		}
 
 		public override void InitializeEditingControl(int rowIndex, object
@@ -89,7 +85,7 @@ namespace DSSaveEditor
 			((DataGridViewTextBoxEditingControl)this.DataGridView.EditingControl).BorderStyle = BorderStyle.None;
 			// The grid reuses one editing control across cells, so the container and inner box are
 			// added only while it has no child controls yet.
-			if (((TextBox)this.DataGridView.EditingControl).Controls.Count == 0)
+			if (this.DataGridView.EditingControl.Controls.Count == 0)
 			{
 				textBox = new TextBox();
 				textBox.BorderStyle = BorderStyle.None;
@@ -100,7 +96,7 @@ namespace DSSaveEditor
 				ContainerControl innerContainer = new ContainerControl();
 				innerContainer.Dock = DockStyle.Fill;
 				innerContainer.Controls.Add(textBox);
-				((TextBox)this.DataGridView.EditingControl).Controls.Add(innerContainer);
+				this.DataGridView.EditingControl.Controls.Add(innerContainer);
 				// string.Concat turns a null cell value into an empty string instead of throwing.
 				textBox.Text = string.Concat(this.DataGridView.CurrentCell.Value);
 
@@ -124,9 +120,9 @@ namespace DSSaveEditor
 			{
 				// Minimum, maximum and size are all pinned to cell width minus 10 and host height
 				// minus 2, so a 110-wide cell gives a 100 by 18 box.
-				textBox.MaximumSize = new System.Drawing.Size(this.DataGridView.CurrentCell.Size.Width - 10, ((TextBox)this.DataGridView.EditingControl).Size.Height - 2);
-				textBox.MinimumSize = new System.Drawing.Size(this.DataGridView.CurrentCell.Size.Width - 10, ((TextBox)this.DataGridView.EditingControl).Size.Height - 2);
-				textBox.Size = new System.Drawing.Size(this.DataGridView.CurrentCell.Size.Width - 10, ((TextBox)this.DataGridView.EditingControl).Size.Height - 2);
+				textBox.MaximumSize = new System.Drawing.Size(this.DataGridView.CurrentCell.Size.Width - 10, this.DataGridView.EditingControl.Size.Height - 2);
+				textBox.MinimumSize = new System.Drawing.Size(this.DataGridView.CurrentCell.Size.Width - 10, this.DataGridView.EditingControl.Size.Height - 2);
+				textBox.Size = new System.Drawing.Size(this.DataGridView.CurrentCell.Size.Width - 10, this.DataGridView.EditingControl.Size.Height - 2);
 				this.DataGridView.InvalidateRow(this.DataGridView.CurrentRow.Index);
 
 				// Focusing raises the Enter handler, which for List codes opens the picker at
@@ -139,7 +135,7 @@ namespace DSSaveEditor
 		{
 			// Only ASCII digits 0 to 9 and control characters such as Backspace pass, so minus
 			// signs and separators can't be typed.
-			if (e.KeyChar >= 48 && e.KeyChar <= 57 || char.IsControl(e.KeyChar))
+			if (e.KeyChar >= '0' && e.KeyChar <= '9' || char.IsControl(e.KeyChar))
 			{
 				//not handled, event is fired
 			}

@@ -61,8 +61,7 @@ namespace DSSaveEditor
 		/// order.
 		/// </summary>
 		void Run(System.Collections.ObjectModel.ReadOnlyCollection<string> commandLineArgs) {
-			System.Collections.ObjectModel.ReadOnlyCollection<string> args = commandLineArgs;
-			System.Collections.ArrayList al = new System.Collections.ArrayList(args);
+			System.Collections.ArrayList al = new System.Collections.ArrayList(commandLineArgs);
 			string[] sa = (string[])al.ToArray(typeof(string));
 			base.Run(sa);
 		}
