@@ -320,7 +320,7 @@ namespace DSSaveEditor {
         private string m_key;
         private string m_dep;
         private List<CheatItem> m_cheats;
-        private bool m_default;
+        private bool m_textMode;
         private bool m_hidden;
 
         public GameFile() {
@@ -366,8 +366,8 @@ namespace DSSaveEditor {
         /// </summary>
         public bool IsTextMode
         {
-            get { return m_default; }
-            set { m_default = value; }
+            get { return m_textMode; }
+            set { m_textMode = value; }
         }
         /// <summary>
         /// Gets or sets whether the file is hidden
@@ -454,9 +454,9 @@ namespace DSSaveEditor {
         /// Looks a cheat up by Description, not by Id. With duplicate descriptions the first in
         /// list order is returned; null means no match.
         /// </summary>
-        internal CheatItem GetCheat(string cd) {
+        internal CheatItem GetCheat(string description) {
             foreach (CheatItem item in Cheats) {
-                if (cd == item.Description)
+                if (description == item.Description)
                     return item;
             }
             return null;
